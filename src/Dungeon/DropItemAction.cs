@@ -250,7 +250,7 @@ namespace EpicQuest.Dungeon
 
 			// A hit that is not blocked always does damage of at least 1, so zero damage after a
 			// hit means it was blocked.
-			var result = didHit ? (damage != 0 ? AttackResult.Hit : AttackResult.Blocked) : AttackResult.Miss;
+			var result = didHit ? (damage != 0 ? AttackResult.hit : AttackResult.hit_weapon_pow_lt_target_armor) : AttackResult.missed;
 
 			events.Add(new StageActorThrewItemEvent() {
 				actor = Actor,
