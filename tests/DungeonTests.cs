@@ -292,6 +292,8 @@ namespace EpicQuest.Tests
 			var saved = new MonsterState {
 				ActionState = MonsterActionState.flee,
 				LastHeroSeenPosition = new IntVec2(1, 2),
+				LastAttackedFromPosition = new IntVec2(3, 4),
+				AttackBlindDidTargetActor = true,
 				RoamTankDir = Direction.S,
 				FleeTargetActorId = "hero",
 				LootItems = new List<string> { "dagger" },
@@ -302,6 +304,8 @@ namespace EpicQuest.Tests
 
 			Assert.Equal(MonsterActionState.flee, state.ActionState);
 			Assert.Equal(new IntVec2(1, 2), state.LastHeroSeenPosition);
+			Assert.Equal(new IntVec2(3, 4), state.LastAttackedFromPosition);
+			Assert.True(state.AttackBlindDidTargetActor);
 			Assert.Equal(Direction.S, state.RoamTankDir);
 			Assert.Equal("hero", state.FleeTargetActorId);
 			Assert.Equal(new[] { "dagger" }, state.LootItems);
@@ -342,6 +346,11 @@ namespace EpicQuest.Tests
 			Assert.True(ell.Intersects(new IntRect(new IntVec2(1, 1), new IntVec2(3, 3))));
 			Assert.False(ell.Intersects(new IntRect(new IntVec2(1, -1), new IntVec2(2, 1))));
 			Assert.Equal(6, rect.Enumerate().Count());
+
+			var full = Shape.Rectangle(8, 8);
+			Assert.True(full.Contains(new IntVec2(0, 0)));
+			Assert.True(full.Contains(new IntVec2(7, 7)));
+			Assert.Equal(64, full.Enumerate().Count());
 		}
 
 		[Fact]

@@ -47,8 +47,8 @@ namespace EpicQuest.Dungeon
 			// A missing blind target position is the only position allowed to be null, and it
 			// falls back to IntVec2.zero.
 			state.AttackBlindTargetPosition = src.IAttackBlindTargetPosition == null ? IntVec2.zero : new IntVec2(src.IAttackBlindTargetPosition.X, src.IAttackBlindTargetPosition.Y);
-			// LastAttackedFromPosition and AttackBlindDidTargetActor are exposed for saving but
-			// never restored, so they keep their field defaults after a restore.
+			state.LastAttackedFromPosition = new IntVec2(src.ILastAttackedFromPosition.X, src.ILastAttackedFromPosition.Y);
+			state.AttackBlindDidTargetActor = src.AttackBlindDidTargetActor;
 			state.TicksSinceLastGeneration = src.TicksSinceLastGeneration;
 			state.GeneratedBy = src.GeneratedBy;
 			return state;

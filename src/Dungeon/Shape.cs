@@ -29,13 +29,13 @@ namespace EpicQuest.Dungeon
         #region statics
 
         /// <summary>
-        /// Sets the low width*height bits, e.g. 2x3 gives shift 6 and mask 0x3F. At 64 cells the
-        /// shift count wraps to 0 and the mask becomes 0, not all cells.
+        /// Sets the low width*height bits, e.g. 2x3 gives shift 6 and mask 0x3F. At 64 cells every
+        /// bit is set.
         /// </summary>
         public static Shape Rectangle(int width, int height)
         {
             int shift = width * height;
-			return new Shape(width, height, (1L << shift) - 1);
+			return new Shape(width, height, shift >= 64 ? -1L : (1L << shift) - 1);
         }
 
         public static Shape Restore(IGameConfig gameConfig, ISerializableShape src)
