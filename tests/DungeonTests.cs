@@ -145,6 +145,26 @@ namespace EpicQuest.Tests
 			Assert.Equal(StageActorDroppedItemEvent.Reason.Thrown, events.OfType<StageActorDroppedItemEvent>().Single().reason);
 		}
 
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void ThrowAndShoot_CountRangedAccuracyBonusOnce(bool shoot)
+		{
+			Equip(hero, "bow", ItemBagType.Weapons, 0);
+			Equip(hero, "dagger", ItemBagType.Weapons, 1);
+			hero.RangedAmmo = 1;
+			hero.Skill = HeroSkill.ranged;
+			hero.BaseAccuracy = 0;
+			var goblin = AddActor("goblin", false, 3, 1);
+			goblin.BaseEvasion = 4;
+
+			Assert.True(Perform(hero, shoot ? new ShootAction(goblin.Position) : new DropItemAction(ItemBagType.Weapons, 1, goblin.Position)));
+
+			// accuracy 0 + 2 against evasion 4 hits with chance 0.12, so the stage's first roll,
+			// about 0.25, misses; with the bonus counted twice the chance would be 0.5
+			Assert.Equal(10, goblin.HP);
+		}
+
 		[Fact]
 		public void Drop_IsRefused_OnWallOutOfSightAndForMagicOnFloor()
 		{

@@ -188,11 +188,6 @@ namespace EpicQuest.Dungeon
 			// calculate if we get a hit or not
 			var attackerAbilities = new Abilities(Stage.GameConfig, Actor);
 			var accuracy = attackerAbilities.CalcAccuracy();
-			if (Actor.Skill == HeroSkill.ranged) {
-				// The ranged accuracy bonus is added here and added again below, so a ranged hero
-				// gets it twice.
-				accuracy += Stage.GameConfig.Ivariables.skill_ranged_bonus_accuracy;
-			}
 			var targetAbilities = new Abilities(Stage.GameConfig, target);
 			// A frozen target has zero evasion.
 			var evasion = !target.IsFrozen() ? targetAbilities.CalcEvasion() : 0;

@@ -77,12 +77,9 @@ namespace EpicQuest.Dungeon
             string rangedWeaponId = null;
             AmmoType ammoType = AmmoType.ammo1;
 
-            // Inside this branch the ranged-skill accuracy bonus is added a second time, so it
-            // counts twice in the hit roll but only once in the range check above.
             int strength = Actor.CalcTotalStrength();
             if (Actor.Skill == HeroSkill.ranged)
             {
-                accuracy += Stage.GameConfig.Ivariables.skill_ranged_bonus_accuracy;
                 strength += Stage.GameConfig.Ivariables.skill_ranged_bonus_hurt;
             }
             bool isRevivalRage = Actor.AnyBuff(buff => buff.RevivalRage);
