@@ -214,10 +214,9 @@ namespace EpicQuest.Dungeon
 			var damage = 0; // leave at zero if we missed, will be set at below if didHit is true
 
 			if (didHit) {
-				var defense = armor;
 				// Block chance is 0.5 when attack equals armor and falls as attack rises above it.
 				// An attack of 4 above armor gives about 0.12.
-				var blockChance = 1.0 - (1f / (1f + Math.Exp(-0.5 * (attack - defense))));
+				var blockChance = 1.0 - (1f / (1f + Math.Exp(-0.5 * (attack - armor))));
 				// A target under revival rage always blocks, and that holds even against a raging
 				// attacker.
 				var didBlock = target.AnyBuff(buff => { 
@@ -227,7 +226,7 @@ namespace EpicQuest.Dungeon
 				if (!didBlock) {
 					var randomPct = !Actor.IsHero ? Stage.GameConfig.Ivariables.monster_attack_damage_random_pct : Stage.GameConfig.Ivariables.hero_attack_damage_random_pct;
 					// Any unblocked hit deals at least 1 damage.
-					damage = Math.Max(1, Stage.Rnd.NormalIntWithMaxDevPct(attack, randomPct) - defense);
+					damage = Math.Max(1, Stage.Rnd.NormalIntWithMaxDevPct(attack, randomPct) - armor);
 				}
 			}
 

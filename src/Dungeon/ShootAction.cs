@@ -150,18 +150,16 @@ namespace EpicQuest.Dungeon
             int damage = 0;
             if (isHit)
             {
-                int dmgAfterArmor = armor;
-                // instaKillProbability falls as strength exceeds armor. An insta-kill here leaves
-                // damage at 0, so the result is reported as hit_weapon_pow_lt_target_armor. A
-                // raging target always ends up this way, while a raging shooter never rolls for
-                // it.
-                double instaKillProbability = 1.0 - 1.0 / (1.0 + Math.Exp(-0.5 * (strength - dmgAfterArmor)));
-                bool isInstaKill = target.AnyBuff(buff => buff.RevivalRage) || !isRevivalRage && Stage.Rnd.NextDouble() <= instaKillProbability;
-                if (!isInstaKill)
+                // blockProbability falls as strength exceeds armor. A block leaves damage at 0, so
+                // the result is reported as hit_weapon_pow_lt_target_armor. A raging target always
+                // blocks, while a raging shooter never rolls for it.
+                double blockProbability = 1.0 - 1.0 / (1.0 + Math.Exp(-0.5 * (strength - armor)));
+                bool isBlocked = target.AnyBuff(buff => buff.RevivalRage) || !isRevivalRage && Stage.Rnd.NextDouble() <= blockProbability;
+                if (!isBlocked)
                 {
                     var randomPct = !Actor.IsHero ? Stage.GameConfig.Ivariables.monster_attack_damage_random_pct : Stage.GameConfig.Ivariables.hero_attack_damage_random_pct;
                     // Any hit that gets past the roll deals at least 1 damage.
-                    damage = Math.Max(1, Stage.Rnd.NormalIntWithMaxDevPct(strength, randomPct) - dmgAfterArmor);
+                    damage = Math.Max(1, Stage.Rnd.NormalIntWithMaxDevPct(strength, randomPct) - armor);
                 }
             }
             if (damage > 0)
