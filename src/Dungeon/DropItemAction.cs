@@ -46,8 +46,7 @@ namespace EpicQuest.Dungeon
 		{
 			var equippedItem = Actor.ItemBags[itemBag].Get(slotIndex);
 
-			// Perform checks torch items by speciality, while CanDropItem uses IsBurningTorch, so
-			// the two checks can disagree.
+			// The same torch holder rule as CanDropItem: IsBurningTorch is the torch speciality.
 			var canUseTorchTile = equippedItem.Config.speciality == ItemSpeciality.torch && Tile.IsEmptyTorch(Stage.Map.Get(tgtPos)) && Stage.CanSee(Actor, tgtPos + Tile.TorchTileToDirection(Tile.EmptyTorchTileToTorch(Stage.Map.Get(tgtPos))).ToIntVec2());
 			if (!Tile.IsWalkable(Stage.Map.Get(tgtPos)) && !canUseTorchTile) {
 				return Fail();
